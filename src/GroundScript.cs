@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class GroundScript : MonoBehaviour {
+
+	void Start () {
+		transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, 30);
+	}
+	
+	void Update () {
+		transform.position = new Vector3(transform.position.x, transform.position.y, 8);
+	}
+	
+	/// <summary>
+	/// Once no camera renders this object, the controller moves it ahead to keep scrolling.
+	/// </summary>
+	void OnBecameInvisible(){
+		if (gameObject != null){
+			GameController.SharedController().RepositionGround(gameObject);
+		}
+	}
+	
+}
