@@ -141,6 +141,8 @@ public class GameController : MonoBehaviour
 				Time.timeScale = 1.0f;
 				menuButton.SetActive(true);
 				StartCoroutine(FlapWithDelay());
+			} else if (hasGameStarted && Input.GetKeyDown(KeyCode.P)){
+				ControlInput();
 			}
 		}
 	}

@@ -77,6 +77,16 @@ public class GameTests
 	}
 
 	[Fact]
+	public void PPausesAndResumes(){
+		Frames(1, KeyCode.Space);
+		Frames(1, KeyCode.P);
+		Frames(10);
+		Assert.Equal(0, Time.timeScale);
+		Frames(1, KeyCode.P);
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
 	public void HurdlesComeRoundRobinAheadAndScore(){
 		Frames(1, KeyCode.Space);
 		Fly(60);
