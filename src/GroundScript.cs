@@ -15,7 +15,11 @@ public class GroundScript : MonoBehaviour {
 	/// </summary>
 	void OnBecameInvisible(){
 		if (gameObject != null){
-			GameController.SharedController().RepositionGround(gameObject);
+			if (gameObject == GameController.SharedController().background1 || gameObject == GameController.SharedController().background2){
+				GameController.SharedController().RepositionBackground(gameObject);
+			} else {
+				GameController.SharedController().RepositionGround(gameObject);
+			}
 		}
 	}
 	

@@ -160,6 +160,7 @@ public class GameTests
 		Frames(1, KeyCode.Space);
 		Fly(1850);
 		Assert.Equal(game.ground2.transform.position.x + 100, game.ground1.transform.position.x);
+		Assert.Equal(game.background2.transform.position.x + 100, game.background1.transform.position.x, 2);
 	}
 
 	[Theory]
