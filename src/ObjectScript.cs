@@ -56,9 +56,9 @@ public class ObjectScript : MonoBehaviour {
 	}
 	
 	public void Reset(){
+		transform.position = new Vector3(transform.position.x, hurdleParentYPos, transform.position.z);
 		hurdle1.position = new Vector3(hurdle1.position.x, hurdle1YPos, hurdle1.position.z);
 		hurdle2.position = new Vector3(hurdle2.position.x, hurdle2YPos, hurdle2.position.z);
-		transform.position = new Vector3(transform.position.x, hurdleParentYPos, transform.position.z);
 		hurdle1.gameObject.collider.isTrigger = false;
 		hurdle2.gameObject.collider.isTrigger = false;
 		hasMoved = false;

@@ -101,6 +101,8 @@ public class GameTests
 		game.ActivatePowerup(GameController.PowerupType.kPowerup2X);
 		Fly(60);
 		Assert.Equal("3", Score);
+		Fly(900);
+		Assert.All(game.hurdlePrefabs, h => Assert.Equal(-17.5f, h.transform.GetChild(0).position.y - h.transform.position.y, 3));
 	}
 
 	[Fact]
