@@ -29,7 +29,7 @@ public static class Program
 			}
 			Scene.Frame(keys);
 			BirdController bird = BirdController.SharedController();
-			if (frame % 15 == 0 && Time.timeScale != 0 && bird.State == BirdController.BirdState.kBirdFlying){
+			if (frame % 6 == 0 && Time.timeScale != 0 && bird.State == BirdController.BirdState.kBirdFlying){
 				Vector3 at = bird.transform.position;
 				GameObject next = GameController.SharedController().hurdlePrefabs.Where(h => h.activeSelf && h.transform.position.x > at.x).MinBy(h => h.transform.position.x);
 				Console.WriteLine("bird y " + at.y.ToString("F1") + (next == null ? "" : ", next gap y " + next.transform.position.y.ToString("F1") + " in " + (next.transform.position.x - at.x).ToString("F1")));
@@ -55,7 +55,7 @@ public static class Program
 
 		GameObject bird = new GameObject("bird");
 		bird.transform.position = new Vector3(0, hurdleY, 0);
-		bird.AddComponent<Rigidbody>().mass = 5;
+		bird.AddComponent<Rigidbody>().mass = 10;
 		bird.AddComponent<Collider>();
 		bird.AddComponent<BirdController>();
 		GameObject view = new GameObject("camera");
