@@ -245,11 +245,16 @@ public class GameController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// A new power-up replaces the current one and refills the bar to full.
+	/// A new power-up ends the current one's effect, replaces it and refills the bar to full.
 	/// </summary>
 	public void ActivatePowerup(GameController.PowerupType pType){
 		progressBar.Value = 1.0f;
 		progressBar.gameObject.SetActive(true);
+		if (powerup == PowerupType.kPowerupBoost){
+			BirdController.SharedController().DeactivateBoost();
+		} else if (powerup == PowerupType.kPowerupScaleDown){
+			BirdController.SharedController().RestoreScale();
+		}
 		powerup = pType;
 	
 		string id = null;

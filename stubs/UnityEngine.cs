@@ -287,6 +287,7 @@ namespace UnityEngine
 		static void Contacts()
 		{
 			var colliders = Live<Collider>();
+			touching.RemoveWhere(t => !colliders.Contains(t.Item1) || !colliders.Contains(t.Item2));
 			foreach (var a in colliders.Where(c => c.GetComponent<Rigidbody>() != null))
 				foreach (var b in colliders)
 				{

@@ -128,6 +128,13 @@ public class GameTests
 		Assert.Equal(0.5f, Bird.transform.localScale.x);
 		Fly(405);
 		Assert.Equal(1f, Bird.transform.localScale.x);
+		Touch(GameController.PowerupType.kPowerupBoost);
+		Touch(GameController.PowerupType.kPowerupScaleDown);
+		x = BirdAt.x;
+		Fly(1);
+		Assert.Equal(0.05f, BirdAt.x - x, 3);
+		Touch(GameController.PowerupType.kPowerup2X);
+		Assert.Equal(1f, Bird.transform.localScale.x);
 	}
 
 	[Fact]
