@@ -442,7 +442,7 @@ public class GameController : MonoBehaviour
 	IEnumerator RegisterForGameCenter(){
 		// Scaled time again: with the time scale at 0 from Start, this waits until play begins.
 		yield return new WaitForSeconds(0.5f);
-		KTGameCenter.SharedCenter().GCScoreSubmitted += ScoreSubmitted;;
+		KTGameCenter.SharedCenter().GCScoreSubmitted += ScoreSubmitted;
 	}
 	
 	void ScoreSubmitted(string leaderboardId, string error){
