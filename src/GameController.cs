@@ -385,12 +385,11 @@ public class GameController : MonoBehaviour
 		}
 		
 		// No copy is made: the array entry itself is moved and reused.
-		GameObject hurdleInstance = hurdle;
-		hurdleInstance.SetActive(true);
-		hurdleInstance.GetComponent<ObjectScript>().Reset();
+		hurdle.SetActive(true);
+		hurdle.GetComponent<ObjectScript>().Reset();
 		
-		hurdleInstance.transform.position = new Vector3(BirdController.SharedController().transform.position.x + distanceToAddHurdle, actualYPosition, hurdle.transform.position.z);
-		hurdles.Add(hurdleInstance);
+		hurdle.transform.position = new Vector3(BirdController.SharedController().transform.position.x + distanceToAddHurdle, actualYPosition, hurdle.transform.position.z);
+		hurdles.Add(hurdle);
 		lastYFactor = yDiff;
 		lastHurdleValue = hurdleValue;
 		// hurdleValue is reused as a roll: 0 to 5 out of 0 to 19 gives a 30% chance of a power-up,
@@ -417,11 +416,10 @@ public class GameController : MonoBehaviour
 		GameObject powerup = powerupPrefabs[powerupValue];
 		float actualYPosition = powerupYPosition + yDiff;
 		
-		GameObject powerupInstance = powerup;
 		// Spawned 3.5 units further ahead than the hurdle just placed.
-		powerupInstance.transform.position = new Vector3(BirdController.SharedController().transform.position.x + distanceToAddHurdle + 3.5f, actualYPosition, powerup.transform.position.z);
-		powerupInstance.transform.localScale = new Vector3(0.3f, 0.3f, 20.0f);
-		powerupInstance.SetActive(true);
+		powerup.transform.position = new Vector3(BirdController.SharedController().transform.position.x + distanceToAddHurdle + 3.5f, actualYPosition, powerup.transform.position.z);
+		powerup.transform.localScale = new Vector3(0.3f, 0.3f, 20.0f);
+		powerup.SetActive(true);
 		lastPowerup = powerupValue;
 	}
 	
