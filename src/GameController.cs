@@ -152,7 +152,6 @@ public class GameController : MonoBehaviour
 		progressBar.Value -= 0.0025f;
 		if (progressBar.Value <= 0){
 			if (powerup == PowerupType.kPowerupBoost){
-				powerup = PowerupType.kPowerupNone;	
 				BirdController.SharedController().DeactivateBoost();
 			} else if (powerup == PowerupType.kPowerupScaleDown){
 				BirdController.SharedController().RestoreScale();
